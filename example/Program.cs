@@ -4,7 +4,6 @@ namespace Lokalizator
 {
     class Program
     {
-        // Reads each port named on the command line in turn, until Enter.
         static void Main(string[] args)
         {
             reader r = new reader();

@@ -24,7 +24,7 @@ namespace Lokalizator
 
         public void start(string aport)
         {
-            if (m_th == null)
+            if (m_th == null || !m_th.IsAlive)
             {
                 if (m_serialPort1 == null)
                 {
@@ -39,7 +39,10 @@ namespace Lokalizator
             }
             m_run = true;
 
-            m_th.Start();
+            if (!m_th.IsAlive)
+            {
+                m_th.Start();
+            }
         }
 
 
@@ -93,7 +96,7 @@ namespace Lokalizator
                         {
                             // Handlers run on the reader thread, not the UI thread, so Windows
                             // Forms handlers must marshal before touching controls.
-                            dataReceived(m_readed);
+                            dataReceived?.Invoke(m_readed);
                         }
                     }
                     catch

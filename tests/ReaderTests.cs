@@ -26,7 +26,7 @@ namespace Lokalizator
             m_devices.ForEach(device => device.Kill());
         }
 
-        // A stand-in device: what is written to the port's name with "-in" is what it sends.
+        // A stand-in device: it sends what is written to its port's name with "-in".
         string device(string name)
         {
             string port = "/tmp/lokalizator-" + name;
@@ -57,6 +57,7 @@ namespace Lokalizator
         public void startReportsEachNonEmptyLine()
         {
             string port = device("gps1");
+            m_reader.start(port);
             read(port);
             File.WriteAllText(port + "-in", "$GPGGA,1\n\n$GPRMC,2\n");
             Assert.Equal("$GPGGA,1", next());
@@ -82,6 +83,7 @@ namespace Lokalizator
         {
             m_reader.start("/tmp/lokalizator-none");
             Assert.Null(next(1000));
+            m_reader.start("/tmp/lokalizator-none");
             m_reader.stop();
             string port = device("gps1");
             read(port);
