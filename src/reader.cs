@@ -13,7 +13,7 @@ namespace Lokalizator
         static bool m_run = false;
 
         static public string m_readed = "";
-        static SerialPort m_serialPort1 = null;
+        static SerialPort m_serialPort = null;
 
         public delegate void DataReceivedEventHandler(string data);
         public event DataReceivedEventHandler dataReceived;
@@ -26,11 +26,11 @@ namespace Lokalizator
         {
             if (m_th == null || !m_th.IsAlive)
             {
-                if (m_serialPort1 == null)
+                if (m_serialPort == null)
                 {
                     // The port name is used only when no port exists; stop clears it so the next
                     // start can use a new name.
-                    m_serialPort1 = new SerialPort(aport, 4800);
+                    m_serialPort = new SerialPort(aport, 4800);
                 }
 
                 m_th = new Thread(new ThreadStart(methodTh));
@@ -53,18 +53,18 @@ namespace Lokalizator
 
             // The pause lets the loop see the cleared flag before the port closes.
             Thread.Sleep(500);
-            if (m_serialPort1 != null)
+            if (m_serialPort != null)
             {
-                m_serialPort1.Close();
+                m_serialPort.Close();
             }
             if (m_th != null)
             {
                 m_th.Abort();
                 m_th = null;
             }
-            if (m_serialPort1 != null)
+            if (m_serialPort != null)
             {
-                m_serialPort1 = null;
+                m_serialPort = null;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Lokalizator
             bool err = false;
             try
             {
-                m_serialPort1.Open();
+                m_serialPort.Open();
             }
             catch
             {
@@ -87,7 +87,7 @@ namespace Lokalizator
                 {
                     try
                     {
-                        m_readed = m_serialPort1.ReadLine();
+                        m_readed = m_serialPort.ReadLine();
                         if (m_readed == "")
                         {
                             Thread.Sleep(500);
