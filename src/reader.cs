@@ -33,7 +33,7 @@ namespace Lokalizator
                     m_serialPort = new SerialPort(aport, 4800);
                 }
 
-                m_th = new Thread(new ThreadStart(methodTh));
+                m_th = new Thread(new ThreadStart(readLoop));
                 m_th.Priority = ThreadPriority.AboveNormal;
                 m_th.IsBackground = true;
             }
@@ -68,7 +68,7 @@ namespace Lokalizator
             }
         }
 
-        private void methodTh()
+        private void readLoop()
         {
             bool err = false;
             try
