@@ -82,7 +82,6 @@ namespace Lokalizator
             }
             if (!err)
             {
-                byte[] b = new byte[100];
                 while (m_run)
                 {
                     try
